@@ -38,7 +38,8 @@ namespace Pulse.RFID
 
 			ResourceManager rm = new ResourceManager(GetType().Namespace + ".Properties.Resources", Assembly.GetExecutingAssembly());
 
-			return Assembly.Load((byte[])rm.GetObject(resourceName));
+			byte[] assemblyBytes = (byte[])rm.GetObject(resourceName);
+			return assemblyBytes == null ? null : Assembly.Load(assemblyBytes);
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace Pulse.RFID
 
 		private const string PLACEHOLDER_IP = "Click here to specify IP adreess";
 
-		private const int DEFAULT_PING_TIMEOUT = 2;
+		private const int DEFAULT_PING_TIMEOUT = 2000;
 
 		private bool _isValid;
 
@@ -67,8 +67,9 @@ namespace Pulse.RFID
 			{
 				GUILogger.Info(string.Format("Connecting to {0}...", ctrlIPTextBox.Text));
 				var pingSender = new Ping();
-				// Ping timeout is in milliseconds, so 2 means a reply must arrive within 2 ms.
+				// Ping timeout is in milliseconds, so a reply must arrive within 2 seconds.
 				var reply = pingSender.Send(ctrlIPTextBox.Text, DEFAULT_PING_TIMEOUT);
+				pingSender.Dispose();
 				if (reply.Status != IPStatus.Success)
 				{
 					throw new Exception("IP address cannot be reached with PING");
