@@ -3,10 +3,8 @@ namespace Pulse.RFID
 	using System;
 	using System.Linq;
 	using System.Windows;
-	using System.Windows.Media.TextFormatting;
 	using System.Reflection;
 	using System.Resources;
-	using System.Runtime.InteropServices;
 
 	/// <summary>
 	/// Interaction logic for App.xaml

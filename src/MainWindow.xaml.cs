@@ -7,8 +7,6 @@ namespace Pulse.RFID
 	using System.Text.RegularExpressions;
 	using System.Threading.Tasks;
 	using System.Windows;
-	using System.Windows.Controls;
-	using System.Windows.Controls.Primitives;
 	using Impinj.OctaneSdk;
 
 	/// <summary>
